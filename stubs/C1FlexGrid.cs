@@ -175,6 +175,7 @@ namespace C1.Win.C1FlexGrid
         /// </summary>
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
+            base.OnPaint(e);
             for (int row = 0; row < this.Rows.Count; row++)
             {
                 for (int col = 0; col < this.Cols.Count; col++)
