@@ -180,11 +180,11 @@ namespace C1.Win.C1FlexGrid
             {
                 for (int col = 0; col < this.Cols.Count; col++)
                 {
-                    System.Drawing.Rectangle cell = CellBounds(row, col);
                     if (!this.Cols[col].Visible)
                     {
                         continue;
                     }
+                    System.Drawing.Rectangle cell = CellBounds(row, col);
                     if (row < this.Rows.Fixed || col == 0)
                     {
                         e.Graphics.FillRectangle(System.Drawing.SystemBrushes.Control, cell);

@@ -95,8 +95,9 @@ namespace ZENLEREX.Win.Frm
                 foreach (System.Data.DataRow dr in grid.GridDataSource.Select(grid.SelectColumnName + " = true"))
                 {
                     dtSelected.ImportRow(dr);
-                    texts.Add(dr[style.FieldsName].ToString());
-                    values.Add(style.DataType == 0 || style.DataType == 3 || style.DataType == 7 ? "'" + texts[texts.Count - 1].Replace("'", "''") + "'" : texts[texts.Count - 1]);
+                    string value = dr[style.FieldsName].ToString();
+                    texts.Add(value);
+                    values.Add(style.DataType == 0 || style.DataType == 3 || style.DataType == 7 ? "'" + value.Replace("'", "''") + "'" : value);
                 }
                 if (values.Count == 0)
                 {
