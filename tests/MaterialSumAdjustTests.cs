@@ -364,6 +364,8 @@ namespace ZENLEREX.Client.Chhs.Tests
                 Ui.Query("01", "03"));
             Assert.Equal("WareHouseCode IN ('01','03')", result.QueryCondition.Tables["QueryCondition"].Rows[0]["Condition"]);
             Assert.Equal("仓库编码：01,03", result.TitleCondition);
+            Ui.Run(delegate { result = new Chhs_MaterialSumAdjustQc(); result.Controls.Add(new ZENLEREX.Win.UserControl.GridInput { Name = "Grid" }); result.ShowDialog(); }, Ui.Query("02"));
+            Assert.Equal("仓库编码：02", result.TitleCondition);
         }
 
         [Fact]

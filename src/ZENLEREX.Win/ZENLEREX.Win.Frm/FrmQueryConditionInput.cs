@@ -135,6 +135,9 @@ namespace ZENLEREX.Win.Frm
                     grid.Name = drStyle["ControlName"].ToString();
                     grid.Bounds = new System.Drawing.Rectangle(8, 116, 330, 74);
                     this.Controls.Add(grid);
+                }
+                if (!this.inputGrids.Contains(grid))
+                {
                     this.inputGrids.Add(grid);
                 }
                 ZENLEREX.Win.UserControl.ColumnStyle style = new ZENLEREX.Win.UserControl.ColumnStyle();
