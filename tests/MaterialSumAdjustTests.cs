@@ -150,7 +150,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L1_StartListsRowsWithoutStockButWithMoneyOfTickedWareHouses()
+        public void StartListsRowsWithoutStockButWithMoneyOfTickedWareHouses()
         {
             Start(Ui.Query("01", "02"), OnList((list, grid) =>
             {
@@ -164,7 +164,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L2_QueryAgainShowsLastTicksAndListsTheNewChoice()
+        public void QueryAgainShowsLastTicksAndListsTheNewChoice()
         {
             Start(Ui.Query("01", "02"),
                 OnList((list, grid) => Press(list, "查询")),
@@ -179,7 +179,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L3_RefreshShowsWhatTheServerHoldsNow()
+        public void RefreshShowsWhatTheServerHoldsNow()
         {
             Start(Ui.Query("01", "02"), OnList((list, grid) =>
             {
@@ -196,7 +196,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L4_SelectAllAndSelectNone()
+        public void SelectAllAndSelectNone()
         {
             Start(Ui.Query("01", "02"), OnList((list, grid) =>
             {
@@ -209,7 +209,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L5_ClickInSelectColumnTogglesThatRowOnly()
+        public void ClickInSelectColumnTogglesThatRowOnly()
         {
             Start(Ui.Query("01", "02"), OnList((list, grid) =>
             {
@@ -224,7 +224,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L6_AdjustClearsTickedRowsAndReportsWhatFails()
+        public void AdjustClearsTickedRowsAndReportsWhatFails()
         {
             string message = null;
             Func<bool> read = () => (message = Ui.Message()) != null;
@@ -256,7 +256,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void L7_ExitAndEscapeCloseTheWindow()
+        public void ExitAndEscapeCloseTheWindow()
         {
             Start(Ui.Query("01"), OnList((list, grid) => Press(list, "退出")));
             Start(Ui.Query("01"), OnList((list, grid) =>
@@ -277,7 +277,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         private static extern int XCloseDisplay(IntPtr display);
 
         [Fact]
-        public void L8_HelpSendsAKeyToTheWindow()
+        public void HelpSendsAKeyToTheWindow()
         {
             //SendKeys 发往有输入焦点的窗口，如窗口管理器那样给列表窗口焦点；Mono 的键盘表没有 F1，该键以别的键码到达
             bool key = false;
@@ -320,7 +320,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void Q1_ListsWareHousesAndTicksTheLastChoiceAgain()
+        public void ListsWareHousesAndTicksTheLastChoiceAgain()
         {
             Open(Ui.Query("01", "03"));
             Open(OnQc((qc, grid) =>
@@ -333,7 +333,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void Q2_SelectAllAndClearAll()
+        public void SelectAllAndClearAll()
         {
             Open(OnQc((qc, grid) =>
             {
@@ -346,7 +346,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void Q3_OkBuildsConditionAndTitleOrWarnsWhenNothingIsTicked()
+        public void OkBuildsConditionAndTitleOrWarnsWhenNothingIsTicked()
         {
             string message = null;
             Chhs_MaterialSumAdjustQc result = Open(
@@ -369,7 +369,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void Q4_DefaultPutsTheSchemeBack()
+        public void DefaultPutsTheSchemeBack()
         {
             Open(Ui.Query("02"));
             Open(OnQc((qc, grid) =>
@@ -382,7 +382,7 @@ namespace ZENLEREX.Client.Chhs.Tests
         }
 
         [Fact]
-        public void Q5_SchemeIsSavedByOkAndPickedAgain()
+        public void SchemeIsSavedByOkAndPickedAgain()
         {
             Open(OnQc((qc, grid) => qc.FindControl("SchemeName").Text = "甲方案"), Ui.Query("01"));
             Open(OnQc((qc, grid) => qc.FindControl("SchemeName").Text = "乙方案"), Ui.Query("03"));
