@@ -110,7 +110,7 @@ namespace ZENLEREX.Client.Chhs
             this.Name = "Chhs_MaterialSumAdjustQc";
             this.StateExplain = false;
             this.Text = "物料总帐查询条件";
-            this.OnSchemeNameSelectedIndexChanged += new System.EventHandler(this.Kf_StockDayQc_OnSchemeNameSelectedIndexChanged);
+            this.OnSchemeNameSelectedIndexChanged += new System.EventHandler(this.Chhs_MaterialSumAdjustQc_OnSchemeNameSelectedIndexChanged);
             this.Load += new System.EventHandler(this.Chhs_MaterialSumAdjust_Load);
             this.Controls.SetChildIndex(this.AllClearButton, 0);
             this.Controls.SetChildIndex(this.AllSelectButton, 0);
@@ -311,7 +311,7 @@ namespace ZENLEREX.Client.Chhs
             }
         }
 
-        private void Kf_StockDayQc_OnSchemeNameSelectedIndexChanged(object sender, EventArgs e)
+        private void Chhs_MaterialSumAdjustQc_OnSchemeNameSelectedIndexChanged(object sender, EventArgs e)
         {
             RefreshGrid();
         }
